@@ -120,6 +120,7 @@ public class CustomNetwork : MonoBehaviour
     {
         if(check)
         {
+            Check_Login_Account(call);
         }
         else
         {
@@ -224,6 +225,7 @@ public class CustomNetwork : MonoBehaviour
 
     void Version_Check()
     {
+        StartCoroutine(WaitForVersion_Check());
     }
 
     IEnumerator WaitForVersion_Check()
@@ -260,12 +262,12 @@ public class CustomNetwork : MonoBehaviour
         if (debug) Debug.Log("=================> receive Login Certification");
         Get_Login(www.text);
     }
-    void Check_Login_Account()
+    void Check_Login_Account(Callback_None call)
     {
         if(debug) Debug.Log("=================> send Check Login Account");
-        StartCoroutine(WaitForCheckLoginAccount(Data.pData.GetID(), Global.pTP_GPS.Get_GPGS_ID()));
+        StartCoroutine(WaitForCheckLoginAccount(Data.pData.GetID(), Global.pTP_GPS.Get_GPGS_ID(), call));
     }
-    IEnumerator WaitForCheckLoginAccount(string id, string gid)
+    IEnumerator WaitForCheckLoginAccount(string id, string gid, Callback_None call)
     {
         Data_CheckLogin data = new Data_CheckLogin();
         data.id = id;
@@ -279,6 +281,8 @@ public class CustomNetwork : MonoBehaviour
         yield return www;
         if (debug) Debug.Log("=================> receive Check Login Certification");
         Get_CheckLogin(www.text);
+
+        if (call != null) call();
     }
     void Is_Account(Callback_None call)
     {
@@ -640,6 +644,10 @@ public class CustomNetwork : MonoBehaviour
     }
     void Get_GetShopData(string data)
     {
+        Data.staminaShop.Clear();
+        Data.solutionShop.Clear();
+        Data.gemShop.Clear();
+        Data.specialShop.Clear();
         ShopItem[] staminaShop = new ShopItem[5];
         staminaShop[0] = new ShopItem("KRW", (int)SHOP_TYPE_KIND.STAMINA, "Test", "Img_ShopList_Energy", string.Empty, string.Empty, "Btn_ShopList_Use_Gem", false, 5, 0, 0, 50, 0, 0f, 0f, false, false, true, false, string.Empty);
         staminaShop[1] = new ShopItem("KRW", (int)SHOP_TYPE_KIND.STAMINA, "Test", "Img_ShopList_Energy", string.Empty, string.Empty, "Btn_ShopList_Use_Gem", false, 11, 0, 0, 100, 0, 0f, 0f, false, false, true, false, string.Empty);

@@ -207,11 +207,11 @@ public class DBHelper : Singleton<DBHelper>
                     
                     DataSnapshot snapshot = task.Result;
                     MapData map = JsonUtility.FromJson<MapData>(snapshot.GetRawJsonValue());
-                    maps.Add(map);
+                    lock (maps) maps.Add(map);
                 }
-                done++;
-                Debug.Log("Progress: "+done + "/" + total);
-                if (done == total)
+                int progress = System.Threading.Interlocked.Increment(ref done);
+                Debug.Log("Progress: "+progress + "/" + total);
+                if (progress == total)
                 {
                     callback(maps);
                 }

@@ -18,6 +18,8 @@ public class DynamicLinkHelper : MonoBehaviour
         // Uri.Query keeps the leading '?', so this leaves just the id only when id is the sole
         // parameter.
         string mapid = query.Replace("?id=", string.Empty);
+        Global.bDynamic = true;
+        StorageHelper.DownloadMap(mapid);
     }
 
     public static Uri MakeDynamicLink(string mapid)

@@ -91,11 +91,11 @@ public class MapData
     public GameDifficulty getGameDifficulty()
     {
         float rate = PerfactClearRate();
-        if (rate > 0.7)
+        if (rate > 0.7f)
         {
             return GameDifficulty.Easy;
         }
-        else if (rate > 0.3)
+        else if (rate > 0.3f)
         {
             return GameDifficulty.Normal;
         }

@@ -619,4 +619,126 @@ public partial class PopupManager : MonoBehaviour {
         info.HintEA.text = Data.pData.GetItemCount(Global.ITEM_HINT).ToString();
 
     }
+
+    bool bGemBest, bSolutionBest, bStaminaBest, bSpecialBest, bSolution;
+
+    // Each tab shows its own goods: 0 Special, 1 Solution, 2 Stamina, 3 Gem, 4 Donation
+    void ShowShopTab(PopupInformation info, int tab) {
+        for (int i = 0; i < info.ShopPanel.Length; i++) {
+            info.ShopPanel[i].SetActive(i == tab);
+        }
+    }
+
+    public void SpecialTab(PopupInformation info) {
+        ShowShopTab(info, 0);
+        info.ShopPanel[0].GetComponent<SpecialItems>().CheckItem();
+    }
+
+    public void LevelSolutionTab(PopupInformation info) {
+        ShowShopTab(info, 1);
+    }
+
+    public void StaminaTab(PopupInformation info) {
+        ShowShopTab(info, 2);
+    }
+
+    public void GemTab(PopupInformation info) {
+        ShowShopTab(info, 3);
+    }
+
+    public void DonationTab(PopupInformation info) {
+        ShowShopTab(info, 4);
+    }
+
+    // Closes the popup holding this button and takes it off the open popups
+    public void ExitButton(Transform button) {
+        List<GameObject> popups = SceneManager.GetActiveScene().name == "GameScene" ? GameEngine.loadedObjects : Global.loadedObjects;
+        Transform popup = button;
+        while (popup != null && !popups.Contains(popup.gameObject)) {
+            popup = popup.parent;
+        }
+        if (popup == null) {
+            return;
+        }
+        popups.Remove(popup.gameObject);
+        Destroy(popup.gameObject);
+    }
+
+    public void NotLoadedShop() {
+        OpenPopup("NoticePopup", Global.Strings[2][5]);
+    }
+
+    public void GemInfficientPopup() {
+        OpenPopup("NoticePopup", Global.Strings[2][6]);
+    }
+
+    // Asks to confirm a purchase: Yes buys it again with Global.bQuestion set, No clears it
+    public void BuyQuestionPopup(int kind, int goodsNum, int price, PopupInformation info) {
+        PopupInformation question = OpenPopup("QuestionPopup", string.Format(Global.Strings[2][7], price));
+        EventDelegate.Add(question.Popup_btn_Yes.onClick, delegate {
+            ExitButton(question.Popup_btn_Yes.transform);
+            if (kind == (int)SHOP_TYPE_KIND.SOLUTION) {
+                BuySolution(goodsNum, info, question.Popup_btn_Yes);
+            }
+            else {
+                BuyStamina(goodsNum, info, question.Popup_btn_Yes);
+            }
+        });
+        EventDelegate.Add(question.Popup_btn_No.onClick, delegate {
+            ExitButton(question.Popup_btn_No.transform);
+            Global.bQuestion = false;
+        });
+        EventDelegate.Add(question.Popup_btn_Close.onClick, delegate {
+            Global.bQuestion = false;
+        });
+    }
+
+    // Shows what the player received
+    public void GetPopup(int pack, int ea, int bonusEA, bool bSound) {
+        OpenPopup("GetPopup", string.Format(Global.Strings[2][8], Global.Strings[2][10 + pack], ea + bonusEA));
+        if (bSound && Global.isSFX) {
+            Global.SFX.PlayOneShot(SoundManager.audioResource[41]);
+        }
+    }
+
+    public void BuyStamina(int goodsNum, PopupInformation info, UIButton button) {
+        ShopItem goods = Data.staminaShop[goodsNum];
+        int price = goods.bSale ? goods.salePrice : goods.normalPrice;
+        if (Data.pData.GetCash() < price) {
+            GemInfficientPopup();
+        }
+        else if (Global.bQuestion == true) {
+            button.enabled = false;
+            Data.pData.UseCash(price);
+            Data.pData.userData["Stamina"] += goods.EA_1;
+            Assets.Scripts.Player_IO.Save();
+            Global.bQuestion = false;
+            List<GameObject> popups = SceneManager.GetActiveScene().name == "GameScene" ? GameEngine.loadedObjects : Global.loadedObjects;
+            ExitButton(popups[popups.Count - 1].transform);
+            GetPopup((int)SPECIAL_PACK.STAMINA, goods.EA_1, 0, true);
+            Global.FirebaseLog("Buy", "Stamina_" + goodsNum.ToString(), null);
+        }
+        else {
+            BuyQuestionPopup((int)SHOP_TYPE_KIND.STAMINA, goodsNum, price, info);
+            Global.bQuestion = true;
+        }
+
+        info.GemEA.text = Data.pData.GetCash().ToString();
+        info.StaminaEA.text = Data.pData.GetStamina().ToString();
+    }
+
+    // Gems are bought through the store; they are added once it answers paid
+    public void BuyGem(int goodsNum, PopupInformation info, UIButton button) {
+        ShopItem goods = Data.gemShop[goodsNum];
+        Global.pUnityIAP.BuyProductID(goods.pid, delegate (bool paid) {
+            if (!paid) {
+                return;
+            }
+            Data.pData.userData["Gem"] += goods.EA_1;
+            Assets.Scripts.Player_IO.Save();
+            info.GemEA.text = Data.pData.GetCash().ToString();
+            GetPopup((int)SPECIAL_PACK.GEM, goods.EA_1, 0, true);
+            Global.FirebaseLog("Buy", "Gem_" + goodsNum.ToString(), null);
+        });
+    }
 }

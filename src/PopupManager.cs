@@ -213,10 +213,10 @@ public partial class PopupManager : MonoBehaviour {
         info.totalRetry.text = Data.pData.playData["TotalRetries"].ToString();
         info.totalGetStars.text = Data.pData.playData["StarsCollected"].ToString();
 
-        // TotalPlayed is in seconds. Only Hours, Minutes and Seconds are shown, so whole days are
-        // dropped. For example, 90061 s (1 d 1 h 1 m 1 s) shows as "01h:01m:01s".
+        // TotalPlayed is in seconds and shown as total hours, minutes and seconds. For example,
+        // 90061 s (1 d 1 h 1 m 1 s) shows as "25h:01m:01s".
         TimeSpan t = TimeSpan.FromSeconds(Data.pData.playData["TotalPlayed"]);
-        info.totalPlayTime.text = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", t.Hours, t.Minutes, t.Seconds);
+        info.totalPlayTime.text = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", (int)t.TotalHours, t.Minutes, t.Seconds);
         info.totalClearStage.text = Data.pData.playData["TotalStagesCleared"].ToString();
         info.totalCreateMaps.text = Global.createMaps.ToString();
         info.totalCustomMapStars.text = Global.userData.star.ToString();
@@ -559,17 +559,15 @@ public partial class PopupManager : MonoBehaviour {
                     SPShareUtility.TwitterShare(Global.Strings[8][1]);
                     break;
                 case "btn_ShareInstagram":
-                    // Instagram gets a null texture, so the texture loaded above is not passed
-                    // here.
-                    Singleton<SPInstagram>.Instance.Share((Texture2D)null, Global.Strings[8][1]);
+                    Singleton<SPInstagram>.Instance.Share(texture, Global.Strings[8][1]);
                     break;
                 case "btn_ShareEtc":
                     SPShareUtility.ShareMedia("Share Stellar Fox!", Global.Strings[8][1]);
                     break;
             }
 
-            // The coroutine is started only when CheckShared reports false. ShareReward itself
-            // only waits 3 seconds.
+            // The coroutine is started only when CheckShared reports false, so the share reward is
+            // given once.
             if (!Data.pData.CheckShared())
                 StartCoroutine(ShareReward());
         } else { DisconnectNetwork(); }
@@ -580,6 +578,15 @@ public partial class PopupManager : MonoBehaviour {
     {
         // wait for review load
         yield return new WaitForSeconds(3.0f);
+        if (Data.pData.CheckShared())
+            yield break;
+
+        Data.pData.userData["Gem"] += 300;
+        Global.userData.gem += 300;
+        if(Global.isSFX)
+            Global.SFX.PlayOneShot(SoundManager.audioResource[41]);
+        Data.pData.SaveShared(true);
+        Data.SaveData();
     }
 
     // Contact Us Called State Email App if Email Application Exist
@@ -690,6 +697,84 @@ public partial class PopupManager : MonoBehaviour {
     // Facebook & Google Connect to External Account Function
     public void FacebookConnect()
     {
+    }
+    #endregion
+
+    #region Notice Method
+    public NetworkCheck checkNetwork = new NetworkCheck();
+    public UISprite fade;
+    public Transform UI_Camera;
+    bool bLoginChange = false;
+
+    // Once the Google sign-in that GoogleLogin asked for succeeds, the account changes to it
+    void Update()
+    {
+        if (bLoginChange && Global.bLogin)
+        {
+            bLoginChange = false;
+            ChangeAccount(null, null);
+        }
+    }
+
+    // Opens a notice or question popup under the UI camera, as Shop opens the shop
+    PopupInformation OpenPopup(string prefab, string text)
+    {
+        GameObject popup = (GameObject)Instantiate(Resources.Load("Prefabs/Popups/" + prefab));
+        PopupInformation info = popup.GetComponent<PopupInformation>();
+        popup.transform.parent = UI_Camera;
+        info.Popup_txt_Notice.text = text;
+        EventDelegate.Add(info.Popup_btn_Close.onClick, delegate {
+            ExitButton(info.Popup_btn_Close.transform);
+        });
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "GameScene")
+            GameEngine.loadedObjects.Add(popup);
+        else
+            Global.loadedObjects.Add(popup);
+        return info;
+    }
+
+    public void DisconnectNetwork()
+    {
+        OpenPopup("NoticePopup", Global.Strings[2][1]);
+    }
+
+    public void NoticeNameLength()
+    {
+        OpenPopup("NoticePopup", Global.Strings[2][2]);
+    }
+
+    public void NoticeRestoreAccount()
+    {
+        OpenPopup("NoticePopup", Global.Strings[2][3]);
+    }
+
+    public void NoticeLoginGameCenter()
+    {
+        OpenPopup("NoticePopup", Global.Strings[2][4]);
+    }
+
+    // The Google account already has data: Yes loads it, No keeps this device's data
+    public void LinkAccountQuestionPopup()
+    {
+        PopupInformation info = OpenPopup("QuestionPopup", Global.Strings[2][9]);
+        EventDelegate.Add(info.Popup_btn_Yes.onClick, delegate {
+            ExitButton(info.Popup_btn_Yes.transform);
+            Global.pNetwork.CHANGE_PLAYER_DATA(true);
+        });
+        EventDelegate.Add(info.Popup_btn_No.onClick, delegate {
+            ExitButton(info.Popup_btn_No.transform);
+            Global.pNetwork.CHANGE_PLAYER_DATA(false);
+        });
+    }
+
+    // The open option panel of the setting popup shows the new login state
+    public void RefreshSetting()
+    {
+        GameObject setting = GameObject.Find("SettingPopup");
+        if (setting == null) return;
+        PopupInformation info = setting.GetComponent<PopupInformation>();
+        if (Global.loadedObjects.Remove(info.SettingMenu[2]))
+            Options(info);
     }
     #endregion
 }

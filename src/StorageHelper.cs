@@ -32,8 +32,7 @@ public class StorageHelper
             Debug.Log("Download Start: " + mapid);
             void StorageCallback(string id, bool success)
             {
-                downcount++;
-                callback(downcount, total,id,success);
+                callback(System.Threading.Interlocked.Increment(ref downcount), total,id,success);
             }
             DownloadMap(mapid, StorageCallback);
         }
