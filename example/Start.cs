@@ -11,6 +11,7 @@ using System.Linq.Expressions;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Firebase.Database;
 using Firebase.DynamicLinks;
 using Firebase.Storage;
 using GooglePlayGames;
@@ -34,14 +35,19 @@ public class Start
         popupManager.UI_Camera = new GameObject("UI Camera").transform;
         setting = Blank<PopupInformation>("Popups/SettingPopup", "SettingPopup");
         setting.transform.parent = popupManager.UI_Camera;
+        for (int i = 1; i < setting.SettingMenu.Length; i++) setting.SettingMenu[i].SetActive(false);
         CustomNetwork network = new GameObject("CustomNetwork").AddComponent<CustomNetwork>();
         Global.pNetwork = network;
         new GameObject("DynamicLinkHelper").AddComponent<DynamicLinkHelper>();
         new GameObject("SoundManager").AddComponent<SoundManager>();
         new GameObject("MainSound").AddComponent<MainSound>();
-        Blank<MainScene>("MainScene", "MainScene");
-        Blank<LevelManager>("LevelManager", "LevelManager");
-        targets[typeof(GameEngine)] = Blank<GameEngine>("GameEngine", "GameEngine");
+        // Panels the scenes show only when asked
+        Blank<MainScene>("MainScene", "MainScene").FreeSolution_Button.SetActive(false);
+        Blank<LevelManager>("LevelManager", "LevelManager").LoadingPanel.SetActive(false);
+        GameEngine engine = Blank<GameEngine>("GameEngine", "GameEngine");
+        engine.WaitingPanel.SetActive(false);
+        engine.Publish_MapEditor.SetActive(false);
+        targets[typeof(GameEngine)] = engine;
         targets[typeof(PopupManager)] = popupManager;
         targets[typeof(CustomNetwork)] = network;
         targets[typeof(DBHelper)] = Singleton<DBHelper>.Instance;
@@ -75,6 +81,7 @@ public class Start
                 case "scene": SceneManager.LoadScene(rest); break;
                 case "editmap": EditMap(rest); break;
                 case "install": AndroidJavaObject.installedPackages.Add(rest); break;
+                case "db": FirebaseDatabase.DefaultInstance.GetReference(words[1].Split(' ')[0]).SetRawJsonValueAsync(rest.Substring(rest.IndexOf(' ') + 1)); break;
                 default: Call(words[0], Tokens(rest)); break;
             }
         }
@@ -87,10 +94,10 @@ public class Start
         foreach (KeyValuePair<string, string> item in now)
         {
             string before;
-            if (!screen.TryGetValue(item.Key, out before)) output.WriteLine("  + " + item.Key + " = " + item.Value);
+            if (!screen.TryGetValue(item.Key, out before)) { if (item.Value != "True") output.WriteLine("  + " + item.Key + " = " + item.Value); }
             else if (before != item.Value) output.WriteLine("  ~ " + item.Key + ": " + before + " -> " + item.Value);
         }
-        foreach (string key in screen.Keys.Where(k => !now.ContainsKey(k))) output.WriteLine("  - " + key);
+        foreach (string key in screen.Keys.Where(k => !now.ContainsKey(k) && !k.EndsWith(".active"))) output.WriteLine("  - " + key);
         screen = now;
     }
 
@@ -144,7 +151,7 @@ public class Start
         foreach (Type type in types)
         {
             IEnumerable<MethodInfo> methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly)
-                .Where(m => m.Name == method).OrderBy(m => m.GetParameters().Any(p => p.ParameterType.IsEnum) ? 0 : 1);
+                .Where(m => m.Name == method).OrderBy(m => m.GetParameters().Any(p => p.ParameterType.IsEnum) ? 0 : 1).ThenBy(m => m.GetParameters().Length);
             foreach (MethodInfo m in methods)
             {
                 object[] args;
@@ -157,7 +164,7 @@ public class Start
             }
             if (methods.Any()) throw new ArgumentException("arguments do not fit " + type.Name + "." + method);
         }
-        throw new ArgumentException("unknown handler " + name + " (try: " + string.Join(", ", handlers.Select(t => t.Name)) + " methods, click, type, link, online, scene, editmap, install)");
+        throw new ArgumentException("unknown handler " + name + " (try: " + string.Join(", ", handlers.Select(t => t.Name)) + " methods, click, type, link, online, scene, editmap, install, db)");
     }
 
     // Typed words become the handler's arguments; references come from the scene, callbacks print
@@ -168,7 +175,12 @@ public class Start
         for (int i = 0; i < parameters.Length; i++)
         {
             Type type = parameters[i].ParameterType;
-            if (typeof(Delegate).IsAssignableFrom(type)) { args[i] = Printer(type, parameters[i].Name); continue; }
+            if (typeof(Delegate).IsAssignableFrom(type))
+            {
+                if (next < typed.Count && typed[next] == "print") next++;
+                args[i] = Printer(type, parameters[i].Name);
+                continue;
+            }
             if (type == typeof(PopupInformation) && (next >= typed.Count || Find(typed[next]) == null)) { args[i] = OpenPopup(); continue; }
             if (type == typeof(UserData)) { args[i] = Global.userData; continue; }
             if (next >= typed.Count)
@@ -179,8 +191,8 @@ public class Start
             }
             string word = typed[next++];
             if (type == typeof(string)) args[i] = word;
-            else if (type == typeof(List<string>)) args[i] = word.Split(',').ToList();
-            else if (type.IsEnum) { object value; if (!Enum.TryParse(type, word, out value)) return false; args[i] = value; }
+            else if (type == typeof(List<string>)) { if (!word.Contains(',')) return false; args[i] = word.Split(',', StringSplitOptions.RemoveEmptyEntries).ToList(); }
+            else if (type.IsEnum) { if (!Enum.GetNames(type).Contains(word)) return false; args[i] = Enum.Parse(type, word); }
             else if (type == typeof(GameObject)) args[i] = Find(word) ?? new GameObject(word);
             else if (type == typeof(Transform)) args[i] = Find(word)?.transform;
             else if (typeof(Component).IsAssignableFrom(type))
@@ -244,7 +256,8 @@ public class Start
         {
             string path = Name(go.transform);
             for (Transform t = go.transform.parent; t != null; t = t.parent) path = Name(t) + "/" + path;
-            if (!go.activeSelf || shown.ContainsKey(path + ".active")) shown[path + ".active"] = go.activeSelf.ToString();
+            while (shown.ContainsKey(path + ".active")) path += "'";
+            shown[path + ".active"] = go.activeSelf.ToString();
             UILabel label; UISprite sprite; UIButton button; UIInput input;
             if (go.TryGetComponent(out label) && label.text != null) shown[path + ".text"] = label.text;
             if (go.TryGetComponent(out sprite) && sprite.spriteName != null) shown[path + ".sprite"] = sprite.spriteName;

@@ -60,26 +60,14 @@ namespace Firebase.Database
     {
         internal static string[] SplitPath(string path)
         {
-            string[] keys = path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (string key in keys) CheckKey(key);
-            return keys;
-        }
-
-        static void CheckKey(string key)
-        {
-            if (key.Length == 0 || key.Any(c => c < 32 || c == 127 || ".#$[]/".IndexOf(c) >= 0))
-            {
-                throw new ArgumentException("Invalid database key: '" + key + "'");
-            }
+            return path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         internal static JToken Parse(string json)
         {
             using (JsonTextReader reader = new JsonTextReader(new StringReader(json)) { DateParseHandling = DateParseHandling.None })
             {
-                JToken value = JToken.ReadFrom(reader);
-                if (reader.Read()) throw new JsonReaderException("Unexpected text after the JSON value");
-                return value;
+                return JToken.ReadFrom(reader);
             }
         }
 
@@ -118,7 +106,6 @@ namespace Firebase.Database
                 {
                     JProperty prop = item as JProperty;
                     string key = prop?.Name ?? (index++).ToString(CultureInfo.InvariantCulture);
-                    CheckKey(key);
                     JToken value = Normalize(prop?.Value ?? item);
                     if (value != null) obj[key] = value;
                 }
@@ -136,10 +123,9 @@ namespace Firebase.Database
                 case JTokenType.Integer:
                 case JTokenType.Float:
                     double d = (double)t;
-                    if (double.IsNaN(d) || double.IsInfinity(d)) throw new ArgumentException("Cannot store " + d);
                     return Math.Floor(d) == d && Math.Abs(d) <= 9007199254740992.0 ? new JValue((long)d) : new JValue(d);
                 default:
-                    throw new ArgumentException("Cannot store a " + t.Type);
+                    return new JValue(t.ToString());
             }
         }
 

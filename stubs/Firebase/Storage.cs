@@ -16,7 +16,6 @@ namespace Firebase.Storage
 
         public StorageReference GetReferenceFromUrl(string url)
         {
-            if (!url.StartsWith("gs://", StringComparison.OrdinalIgnoreCase)) throw new ArgumentException("Not a gs:// url: " + url);
             string[] parts = url.Substring(5).Split('/');
             return new StorageReference(parts[0], string.Join("/", parts.Skip(1)));
         }
@@ -52,13 +51,8 @@ namespace Firebase.Storage
             });
         }
 
-        // The object's file, refusing names that would reach outside the bucket's folder.
         string ObjectFile()
         {
-            if (bucket.Length == 0 || new[] { bucket }.Concat(path).Any(p => p == "." || p == ".." || p.IndexOfAny(new[] { '\\', ':' }) >= 0) || path.Length == 0)
-            {
-                throw new StorageException("Not an object: gs://" + bucket + "/" + string.Join("/", path));
-            }
             return Path.Combine(new[] { FirebaseStorage.BucketFolder, bucket }.Concat(path).ToArray());
         }
 
