@@ -1,5 +1,6 @@
 using System;
 
+// Times of the map database: timestamps and days.
 public class TimeUtil
 {
     // Seconds since 1970-01-01 UTC

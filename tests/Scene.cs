@@ -44,6 +44,7 @@ public abstract class Scene
         Data.gemShop.Clear();
         Data.specialShop.Clear();
         Data.pData = new PlayerData();
+        Global.userData = new UserData(string.Empty, string.Empty, 0, string.Empty, string.Empty, string.Empty);
         start = new Start(server, output);
     }
 
