@@ -565,6 +565,7 @@ public class CustomNetwork : MonoBehaviour
         mServerAddress_game = jData["server_address"];
         Data.pData.SetUUID(DecodeUUID(jData));
         Data.pData.SetID(jData["id"]);
+        Get_User_Record();
 
         if(jData["is_new"].AsBool)// true
         {
@@ -720,8 +721,6 @@ public class CustomNetwork : MonoBehaviour
     void Get_ChangePlayerData(string data)
     {
         JSONNode jData = JSON.Parse(data);
-        Data.pData.SetID(Global.pTP_GPS.Get_GPGS_ID());
-        Data.pData.SetUUID(jData["uuid"].AsInt);
         
         if (jData["result"].AsInt == (int)ERROR_RESULT.EXIST_PLAYER_DATA)
         {
@@ -730,6 +729,9 @@ public class CustomNetwork : MonoBehaviour
             PlayerPrefs.Save();
             Assets.Scripts.Player_IO.Load();
         }
+        Data.pData.SetID(Global.pTP_GPS.Get_GPGS_ID());
+        Data.pData.SetUUID(jData["uuid"].AsInt);
+        Get_User_Record();
         Time.timeScale = 1.0f;
         Global.pNetwork.LOGIN();
         Global.pNetwork.GET_SPECIAL_PURCHASE_DATA();
@@ -743,6 +745,13 @@ public class CustomNetwork : MonoBehaviour
     }
 
     #region Local Functions
+    // The player's record in the map database (name, country, stars) becomes Global.userData
+    void Get_User_Record()
+    {
+        Singleton<DBHelper>.Instance.getUserData(Data.pData.GetUUID().ToString(), delegate (UserData user) {
+            if (user != null) Global.userData = user;
+        });
+    }
     bool CheckErrorCode(JSONNode data)
     {
         if (null != data && data["result"] != null &&  data["result"].AsInt != 0)

@@ -672,11 +672,11 @@ public partial class PopupManager : MonoBehaviour {
         OpenPopup("NoticePopup", Global.Strings[2][6]);
     }
 
-    // Asks to confirm a purchase: Yes buys it again with Global.bQuestion set, No clears it
+    // Asks to confirm a purchase: Yes buys it again with Global.bQuestion set, and the buy closes
+    // the question; No clears it
     public void BuyQuestionPopup(int kind, int goodsNum, int price, PopupInformation info) {
         PopupInformation question = OpenPopup("QuestionPopup", string.Format(Global.Strings[2][7], price));
         EventDelegate.Add(question.Popup_btn_Yes.onClick, delegate {
-            ExitButton(question.Popup_btn_Yes.transform);
             if (kind == (int)SHOP_TYPE_KIND.SOLUTION) {
                 BuySolution(goodsNum, info, question.Popup_btn_Yes);
             }

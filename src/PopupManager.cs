@@ -669,17 +669,15 @@ public partial class PopupManager : MonoBehaviour {
         // Sound Effect Setting
         if(Global.isSFX)
             Global.SFX.PlayOneShot(SoundManager.audioResource[41]);
-        // The data is saved before the wait, so the gems persist even if the coroutine stops
-        // early.
+        // The like is marked before the data is saved, so the flag is saved with the gems and
+        // another tap gives no second reward.
+        Data.pData.SaveLiked(true);
         Data.SaveData();
 
         // Wait for PopUp Ready
         yield return new WaitForSeconds(1.1f);
 
-        // The liked flag is stored 1.1 s after the reward. Until then, another tap can start a
-        // second reward.
         Global.isReward = false;
-        Data.pData.SaveLiked(true);
     }
 
     // Calling Everyplay Main Popup

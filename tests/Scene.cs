@@ -68,7 +68,7 @@ public abstract class Scene
     protected void Login()
     {
         Network.LOGIN();
-        Wait(() => Network.IsLogin() && Data.pData.GetUUID() > 0);
+        Wait(() => Network.IsLogin() && Data.pData.GetUUID() > 0 && Global.userData.userid == Data.pData.GetUUID().ToString());
     }
 
     // A second device: new device id, fresh player data and its own CustomNetwork

@@ -210,6 +210,28 @@ public class SettingsTests : Scene
     }
 
     [Fact]
+    public void Login_LoadsTheRecord_NameChangeKeepsIt()
+    {
+        Login();
+        Assert.Equal(new[] { "us", "0" }, new[] { Global.userData.country, Global.userData.star.ToString() });
+        string uuid = Data.pData.GetUUID().ToString();
+        Firebase.Database.FirebaseDatabase.DefaultInstance.GetReference("user/" + uuid).SetRawJsonValueAsync("{\"userid\":\"" + uuid + "\",\"username\":\"Zed\",\"star\":5,\"gem\":0,\"photo\":\"\",\"country\":\"kr\",\"email\":\"\"}");
+        CustomNetwork again = new GameObject("CustomNetwork").AddComponent<CustomNetwork>();
+        FrameLoop.Frame();
+        again.SetAddress(server);
+        again.LOGIN();
+        Wait(() => Global.userData.username == "Zed");
+        Popups.Profile(Setting);
+        Assert.Equal(new[] { "Zed", "kr", "5" }, new[] { Setting.Setting_txt_ProfileID.text, Setting.CountryFlag.spriteName, Setting.totalCustomMapStars.text });
+        Setting.UserName.value = "Alice";
+        Popups.SetUserName(Setting);
+        UserData saved = null;
+        Singleton<DBHelper>.Instance.getUserData(uuid, user => saved = user);
+        Wait(() => saved != null);
+        Assert.Equal(new[] { "Alice", "kr", "5" }, new[] { saved.username, saved.country, saved.star.ToString() });
+    }
+
+    [Fact]
     public void UserName_InGameSceneClosesThePopupAndPublishesAgain()
     {
         Login();
@@ -284,7 +306,7 @@ public class SettingsTests : Scene
         Assert.Equal("https://www.facebook.com/examplegamepage", Application.openedURLs.Last());
         Assert.Equal(300, Data.pData.GetCash());
         Assert.Equal((gold + 300).ToString(), Setting.Setting_txt_GoldPoint.text);
-        Play(1.2f);
+        Assert.True(JsonUtility.FromJson<PlayerData>(PlayerPrefs.GetString("PlayerData")).liked);
         AndroidJavaObject.installedPackages.Add("com.facebook.katana");
         Popups.Facebook(Setting);
         AndroidJavaObject.installedPackages.Remove("com.facebook.katana");
@@ -338,12 +360,12 @@ public class SettingsTests : Scene
     {
         string google = PlayGamesPlatform.SignInUserId;
         Login();
-        Popups.GoogleLogin(Setting.Setting_btn_Google, Setting);
-        Wait(() => Global.pTP_GPS.isLogin);
         int uuid = Data.pData.GetUUID();
         Data.pData.userData["Gem"] = 777;
         Network.SET_USER_DATA();
         FrameLoop.RunUntilIdle();
+        Popups.GoogleLogin(Setting.Setting_btn_Google, Setting);
+        Wait(() => Global.pTP_GPS.isLogin);
 
         // A second device signs in with the same Google account
         PopupInformation setting = new SettingsTests().Setting;

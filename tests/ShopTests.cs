@@ -118,7 +118,9 @@ public class ShopTests : Scene
         Assert.Equal(6, Data.pData.GetItemCount(Global.ITEM_HINT));
         Assert.Equal(6, Saved().items[0]);
         Assert.Equal(750, Saved().userData["Gem"]);
-        Assert.Single(Global.loadedObjects);
+        Assert.Equal(new[] { info.gameObject }, Global.loadedObjects.Take(1));
+        Assert.Equal(2, Global.loadedObjects.Count);
+        Assert.Equal(new[] { "750", "6" }, new[] { info.GemEA.text, info.HintEA.text });
         Assert.Equal("You received Solution x6.", Notice());
     }
 
@@ -134,7 +136,9 @@ public class ShopTests : Scene
         Assert.Equal(800, Data.pData.GetCash());
         Assert.Equal(24, Data.pData.GetStamina());
         Assert.Equal(24, Saved().userData["Stamina"]);
-        Assert.Single(Global.loadedObjects);
+        Assert.Equal(new[] { info.gameObject }, Global.loadedObjects.Take(1));
+        Assert.Equal(2, Global.loadedObjects.Count);
+        Assert.Equal(new[] { "800", "24" }, new[] { info.GemEA.text, info.StaminaEA.text });
         Assert.Equal("You received Stamina x24.", Notice());
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for Google Play Games sign-in (a plain stand-in: no sign-in service is rebuilt). Once
 // activated it is Social.Active; Authenticate succeeds with the user id the start or a test sets
-// in SignInUserId, and fails while none is set.
+// in SignInUserId, and fails while none is set. The achievements window is logged as asked for.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -32,6 +32,10 @@ namespace GooglePlayGames
         }
 
         public string GetUserDisplayName() { return authenticated ? "Player " + userId : string.Empty; }
-        public void ShowAchievementsUI() { shown.Add("achievements"); }
+        public void ShowAchievementsUI()
+        {
+            shown.Add("achievements");
+            Debug.Log("Google Achievements Show");
+        }
     }
 }
