@@ -85,7 +85,7 @@ public class CustomNetwork : MonoBehaviour
 
     void Start()
     {
-        mServerAddress_cer = "http://cert-server.example/index.php";
+        mServerAddress_cer = "https://cert-server.example/index.php";
     }
 
     public void SetAddress(string address)
@@ -585,7 +585,7 @@ public class CustomNetwork : MonoBehaviour
     {
         JSONNode jData = JSON.Parse(data);
 
-        if(jData["result"].AsInt == (int)ERROR_RESULT.NOT_FOUND_ACCOUNT)
+        if(jData == null || jData["result"].AsInt != (int)ERROR_RESULT.SUCCESS)
         {
             mIsAccount = false;
         }
@@ -609,6 +609,7 @@ public class CustomNetwork : MonoBehaviour
         Data.pData.SetID(Global.pTP_GPS.Get_GPGS_ID());
 
         Debug.Log("Change Login to ("+Data.pData.GetID()+")");
+        mIsLogin = false;
         Global.pNetwork.LOGIN();
         Global.pNetwork.GET_SPECIAL_PURCHASE_DATA();
         PopupManager popUp = GameObject.Find("PopupManager").GetComponent<PopupManager>();
@@ -708,7 +709,7 @@ public class CustomNetwork : MonoBehaviour
         JSONNode jData = JSON.Parse(data);
 
         GET_SHOP_DATA();
-        if (jData["result"].AsInt == (int)ERROR_RESULT.NOT_FOUND_SECIAL_PURCHASE_DATA)
+        if (jData == null || jData["result"].AsInt == (int)ERROR_RESULT.NOT_FOUND_SECIAL_PURCHASE_DATA)
         {
             return;
         }
@@ -721,6 +722,7 @@ public class CustomNetwork : MonoBehaviour
     void Get_ChangePlayerData(string data)
     {
         JSONNode jData = JSON.Parse(data);
+        if (jData == null) return;
         
         if (jData["result"].AsInt == (int)ERROR_RESULT.EXIST_PLAYER_DATA)
         {
@@ -729,10 +731,12 @@ public class CustomNetwork : MonoBehaviour
             PlayerPrefs.Save();
             Assets.Scripts.Player_IO.Load();
         }
+        else if (CheckErrorCode(jData)) return;
         Data.pData.SetID(Global.pTP_GPS.Get_GPGS_ID());
         Data.pData.SetUUID(jData["uuid"].AsInt);
         Get_User_Record();
         Time.timeScale = 1.0f;
+        mIsLogin = false;
         Global.pNetwork.LOGIN();
         Global.pNetwork.GET_SPECIAL_PURCHASE_DATA();
         PopupManager popUp = GameObject.Find("PopupManager").GetComponent<PopupManager>();
@@ -754,9 +758,9 @@ public class CustomNetwork : MonoBehaviour
     }
     bool CheckErrorCode(JSONNode data)
     {
-        if (null != data && data["result"] != null &&  data["result"].AsInt != 0)
+        if (null == data || data["result"] != null &&  data["result"].AsInt != 0)
         {
-            if(debug) Debug.Log("Error Code : " + data["result"]);
+            if(debug) Debug.Log("Error Code : " + (null == data ? "no answer" : (string)data["result"]));
             return true;
         }
         return false;

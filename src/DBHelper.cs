@@ -1,4 +1,5 @@
 using Firebase.Database;
+using Firebase.Extensions;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -121,7 +122,7 @@ public class DBHelper : Singleton<DBHelper>
     {
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("user/" + userId);
         Query recentPostsQuery = childRef;
-        recentPostsQuery.GetValueAsync().ContinueWith(task =>
+        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -149,11 +150,12 @@ public class DBHelper : Singleton<DBHelper>
     {
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("map/" + mapid);
         Query recentPostsQuery = childRef;
-        recentPostsQuery.GetValueAsync().ContinueWith(task =>
+        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
         {
 
             if (task.IsFaulted)
             {
+                Global.bDynamic = false;
             }
             else if (task.IsCompleted)
             {
@@ -191,7 +193,7 @@ public class DBHelper : Singleton<DBHelper>
 
             DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("map/" + mapid);
             Query recentPostsQuery = childRef;
-            recentPostsQuery.GetValueAsync().ContinueWith(task =>
+            recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
             {
 
                 if (task.IsFaulted)
@@ -207,11 +209,11 @@ public class DBHelper : Singleton<DBHelper>
                     
                     DataSnapshot snapshot = task.Result;
                     MapData map = JsonUtility.FromJson<MapData>(snapshot.GetRawJsonValue());
-                    lock (maps) maps.Add(map);
+                    maps.Add(map);
                 }
-                int progress = System.Threading.Interlocked.Increment(ref done);
-                Debug.Log("Progress: "+progress + "/" + total);
-                if (progress == total)
+                done++;
+                Debug.Log("Progress: "+done + "/" + total);
+                if (done == total)
                 {
                     callback(maps);
                 }
@@ -230,7 +232,7 @@ public class DBHelper : Singleton<DBHelper>
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("map/");
         Query recentPostsQuery = childRef.OrderByChild("userid").EqualTo(userid);
 
-        recentPostsQuery.GetValueAsync().ContinueWith(task =>
+        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             Scene scene = SceneManager.GetActiveScene();
             if (scene.name == "LevelSelect" && Global.C_Type == Global.CustomMapLevelSelectType.MyMap)
@@ -268,7 +270,7 @@ public class DBHelper : Singleton<DBHelper>
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("map/");
         Query recentPostsQuery = childRef.OrderByChild("playcount").LimitToLast(40);
 
-        recentPostsQuery.GetValueAsync().ContinueWith(task =>
+        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -295,6 +297,7 @@ public class DBHelper : Singleton<DBHelper>
                 {
                     LevelManager.levelManager.CancelLoading();
                 }
+                maps.Reverse();
                 callback(maps);
             }
         });
@@ -305,7 +308,7 @@ public class DBHelper : Singleton<DBHelper>
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("map/");
         Query recentPostsQuery = childRef.OrderByChild("playcount").StartAt(random).LimitToFirst(200);
 
-        recentPostsQuery.GetValueAsync().ContinueWith(task =>
+        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -345,7 +348,7 @@ public class DBHelper : Singleton<DBHelper>
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("map/");
         Query recentPostsQuery = childRef.OrderByKey().LimitToLast(40);
 
-        recentPostsQuery.GetValueAsync().ContinueWith(task =>
+        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -381,7 +384,7 @@ public class DBHelper : Singleton<DBHelper>
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("map/");
         Query recentPostsQuery = childRef.OrderByKey().LimitToLast(40);
 
-        recentPostsQuery.GetValueAsync().ContinueWith(task =>
+        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -427,7 +430,7 @@ public class DBHelper : Singleton<DBHelper>
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("dailymax/");
         Query recentPostsQuery = childRef.OrderByKey().LimitToLast(1);
 
-        recentPostsQuery.GetValueAsync().ContinueWith(task =>
+        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -465,7 +468,7 @@ public class DBHelper : Singleton<DBHelper>
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("dailymap/");
         Query recentPostsQuery = childRef.OrderByKey().LimitToLast(1);
 
-        recentPostsQuery.GetValueAsync().ContinueWith(task =>
+        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -512,7 +515,7 @@ public class DBHelper : Singleton<DBHelper>
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("reward");
         Query recentPostsQuery = childRef;
 
-        recentPostsQuery.GetValueAsync().ContinueWith(task =>
+        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -521,7 +524,7 @@ public class DBHelper : Singleton<DBHelper>
             {
                 DataSnapshot snapshot = task.Result;
                 String val = snapshot.GetRawJsonValue();
-                if (val.Equals("true"))
+                if (val != null && val.Equals("true"))
                 {
                     MainScene.mainScene.FreeSolution_Button.SetActive(true);
                 }

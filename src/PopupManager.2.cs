@@ -251,8 +251,6 @@ public partial class PopupManager : MonoBehaviour {
     }
 
     public void Shop(int type) {
-        type = 1;
-
         checkNetwork.CheckNetwork();
         if (Global.isUpdateShop) {
             if (Global.bConnectNetwork) {
@@ -329,16 +327,16 @@ public partial class PopupManager : MonoBehaviour {
                 info.ShopGemGoods[0].transform.FindChild("txt_Price").GetComponent<UILabel>().bitmapFont = Global.Fonts[(Global.Language - 1)];
 
                 if (bGemBest) {
-                    info.ShopTab[2].transform.FindChild("img_Best").gameObject.SetActive(true);
+                    info.ShopTab[3].transform.FindChild("img_Best").gameObject.SetActive(true);
                 }
                 if (bSolutionBest) {
-                    info.ShopTab[0].transform.FindChild("img_Best").gameObject.SetActive(true);
-                }
-                if (bStaminaBest) {
                     info.ShopTab[1].transform.FindChild("img_Best").gameObject.SetActive(true);
                 }
+                if (bStaminaBest) {
+                    info.ShopTab[2].transform.FindChild("img_Best").gameObject.SetActive(true);
+                }
                 if (bSpecialBest) {
-                    info.ShopTab[3].transform.FindChild("img_Best").gameObject.SetActive(true);
+                    info.ShopTab[0].transform.FindChild("img_Best").gameObject.SetActive(true);
                 }
                 SpecialTab(info);
 

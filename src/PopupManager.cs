@@ -257,8 +257,7 @@ public partial class PopupManager : MonoBehaviour {
         // Play TweenAlpha
         info.SettingMenu[2].GetComponent<TweenAlpha>().enabled = true;
 
-        // Global.Language is 1-based, so 1 maps to index 0. Only indices 0 to 2 set a label. For
-        // any other language the label keeps its previous text.
+        // Global.Language is 1-based, so 1 maps to index 0.
         int indInfo = Global.Language - 1;
 
         // Language Check
@@ -267,6 +266,7 @@ public partial class PopupManager : MonoBehaviour {
             case 0:  info.Setting_txt_Language.text = "한국어"; break;
             case 1:  info.Setting_txt_Language.text = "English"; break;
             case 2:  info.Setting_txt_Language.text = "français"; break;
+            case 3:  info.Setting_txt_Language.text = "日本語"; break;
         }
 
         // Login Check
@@ -647,6 +647,7 @@ public partial class PopupManager : MonoBehaviour {
         {
             AndroidJavaObject info = packageInfos.Call<AndroidJavaObject>("get", i);
             string pkgName = info.Get<string>("packageName");
+            info.Dispose();
             // CompareTo returns 0 only for an exact, case-sensitive match.
             if (pkgName.CompareTo(package) == 0)
             {

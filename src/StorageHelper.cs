@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Firebase.Storage;
+using Firebase.Extensions;
 using System;
 using Firebase.Unity.Editor;
 using Assets.Scripts;
@@ -32,7 +33,8 @@ public class StorageHelper
             Debug.Log("Download Start: " + mapid);
             void StorageCallback(string id, bool success)
             {
-                callback(System.Threading.Interlocked.Increment(ref downcount), total,id,success);
+                downcount++;
+                callback(downcount, total,id,success);
             }
             DownloadMap(mapid, StorageCallback);
         }
@@ -44,7 +46,8 @@ public class StorageHelper
         FirebaseStorage storage = FirebaseStorage.DefaultInstance;
         StorageReference storageRef = storage.GetReferenceFromUrl("gs://YOUR_PROJECT_ID.appspot.com/map");
         StorageReference storageRef3 = storageRef.Child(mapid);
-        string localFolder = Application.dataPath + "/Levels/CustomMap/";
+        string localFolder = (SystemInfo.deviceType.Equals(DeviceType.Desktop) ? Application.dataPath : Application.persistentDataPath) + "/Levels/CustomMap/";
+        System.IO.Directory.CreateDirectory(localFolder);
         string localPath = localFolder + mapid + ".xml";
         if (!IsInsideFolder(localFolder, localPath))
         {
@@ -52,7 +55,7 @@ public class StorageHelper
             callback(mapid, false);
             return;
         }
-        storageRef3.GetFileAsync(localPath).ContinueWith(task => {
+        storageRef3.GetFileAsync(localPath).ContinueWithOnMainThread(task => {
             if (!task.IsFaulted && !task.IsCanceled)
             {
                 Debug.Log("File downloaded.");
@@ -92,7 +95,7 @@ public class StorageHelper
             return;
         }
         
-        storageRef3.GetFileAsync(localPath).ContinueWith(task => {
+        storageRef3.GetFileAsync(localPath).ContinueWithOnMainThread(task => {
             if (!task.IsFaulted && !task.IsCanceled)
             {
                 Debug.Log("File downloaded.");
@@ -109,6 +112,14 @@ public class StorageHelper
                         LevelManager.levelManager.ScenePreview();
                     }
             }
+            else
+            {
+                Debug.Log("File fail.");
+                if (Global.bDynamic)
+                    Global.bDynamic = false;
+                else
+                    LevelManager.levelManager.CancelLoading();
+            }
         });
 #endif
     }
@@ -121,10 +132,11 @@ public class StorageHelper
         StorageReference storageRef2 = storage.GetReferenceFromUrl("gs://YOUR_PROJECT_ID.appspot.com/map");
         StorageReference storageRef3 = storageRef2.Child(mapid);
 
-        storageRef3.PutFileAsync(mapPath).ContinueWith(task => {
+        storageRef3.PutFileAsync(mapPath).ContinueWithOnMainThread(task => {
             if (task.IsFaulted || task.IsCanceled)
             {
-                Debug.Log(task.Exception.ToString());
+                Debug.Log(task.IsCanceled ? "Upload canceled." : task.Exception.ToString());
+                GameEngine.engine.WaitingPanel.SetActive(false);
 
             }
             else

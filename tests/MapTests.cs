@@ -39,8 +39,11 @@ public class MapTests : Scene
     static List<MapData> Fetch(Action<CallbackMap> query)
     {
         List<MapData> found = null;
-        query(maps => found = maps);
+        int thread = 0;
+        query(maps => { found = maps; thread = Environment.CurrentManagedThreadId; });
         Wait(() => found != null);
+        // The answer comes on the main thread, where the engine's objects may be used
+        Assert.Equal(Environment.CurrentManagedThreadId, thread);
         return found;
     }
 
@@ -69,6 +72,11 @@ public class MapTests : Scene
         Assert.False(engine.WaitingPanel.activeSelf);
         Assert.False(menu.activeSelf);
         Assert.DoesNotContain(menu, GameEngine.loadedObjects);
+
+        // A failed upload takes the waiting panel down
+        Global.sCurrentFile = "m" + Guid.NewGuid().ToString("N");
+        engine.PublishMap();
+        Wait(() => !engine.WaitingPanel.activeSelf);
     }
 
     [Fact]
@@ -137,7 +145,7 @@ public class MapTests : Scene
         List<MapData> easy = Fetch(cb => Db.SearchMap(GameDifficulty.Easy, cb));
         List<MapData> hard = Fetch(cb => Db.SearchMap(GameDifficulty.Hard, cb));
 
-        Assert.Equal(keys.Skip(1), top.Select(m => m.mapid));
+        Assert.Equal(keys.Skip(1).Reverse(), top.Select(m => m.mapid));
         Assert.Equal(keys.Where((k, i) => i % 2 == 0), random.Select(m => m.mapid));
         Assert.Equal(keys.Skip(1).Reverse(), latest.Select(m => m.mapid));
         Assert.Equal(keys.Skip(1).Take(10), easy.Select(m => m.mapid));
@@ -167,15 +175,23 @@ public class MapTests : Scene
         PutFile("ga", "A");
         PutFile("gb", "B");
         List<string> reports = new List<string>();
+        // On a phone maps go to the folder the levels are read from
+        Directory.CreateDirectory(Level_IO.CustomMapFolder());
+        File.Delete(Level_IO.CustomMapFolder() + "ga.xml");
+        int main = Environment.CurrentManagedThreadId;
+        bool elsewhere = false;
 
         StorageHelper.DownloadMaps(new List<string> { "ga", "gb", "gmissing" }, (done, total, id, ok) =>
         {
             lock (reports) reports.Add(done + "/" + total + " " + id + " " + ok);
+            elsewhere |= Environment.CurrentManagedThreadId != main;
         });
         Wait(() => { lock (reports) return reports.Count == 3; });
 
         Assert.Equal(new[] { "1/3", "2/3", "3/3" }, reports.Select(r => r.Split(' ')[0]).OrderBy(r => r));
         Assert.Equal(new[] { "ga True", "gb True", "gmissing False" }, reports.Select(r => r.Substring(4)).OrderBy(r => r));
+        Assert.True(File.Exists(Level_IO.CustomMapFolder() + "ga.xml"));
+        Assert.False(elsewhere);
     }
 
     [Fact]
@@ -183,6 +199,11 @@ public class MapTests : Scene
     {
         string id = "p" + Guid.NewGuid().ToString("N");
         PutFile(id, "Preview me");
+        LevelManager.levelManager.LoadingPanel.SetActive(true);
+        // A map that is not in the store only takes the loading panel down
+        StorageHelper.DownloadMap("missing" + id);
+        Wait(() => !LevelManager.levelManager.LoadingPanel.activeSelf);
+        Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
         LevelManager.levelManager.LoadingPanel.SetActive(true);
 
         StorageHelper.DownloadMap(id);

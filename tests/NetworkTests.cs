@@ -104,6 +104,31 @@ public class NetworkTests : Scene
     }
 
     [Fact]
+    public void NoAnswerOrAnErrorKeepsTheAccount()
+    {
+        Login();
+        SignIn();
+        int uuid = Data.pData.GetUUID();
+        string device = Data.pData.GetID(), error = server.Replace("/cert", "/none");
+        // The account query gets no answer, then an error: the callback runs, no account is taken
+        foreach (string address in new[] { "http://127.0.0.1:1/cert", error })
+        {
+            Network.SetAddress(address);
+            bool answered = false;
+            Network.IS_ACCOUNT(() => answered = true);
+            Wait(() => answered);
+            Assert.False(Network.IsAccount());
+        }
+
+        // The game server answers the data change with an error: the account stays
+        Network.SetAddressGame(error);
+        int errors = Logged("Error Code : -1");
+        Network.CHANGE_PLAYER_DATA(true);
+        Wait(() => Logged("Error Code : -1") > errors);
+        Assert.Equal(new object[] { uuid, device }, new object[] { Data.pData.GetUUID(), Data.pData.GetID() });
+    }
+
+    [Fact]
     public void ChangePlayerDataUploadsThisDeviceOrAdoptsTheGoogleAccounts()
     {
         Login();

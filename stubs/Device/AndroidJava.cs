@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject
+    public class AndroidJavaObject : System.IDisposable
     {
         public static readonly List<string> installedPackages = new List<string>();
         readonly object target;
@@ -25,6 +25,7 @@ namespace UnityEngine
         }
 
         public T Get<T>(string fieldName) { return fieldName == "packageName" ? (T)target : default(T); }
+        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

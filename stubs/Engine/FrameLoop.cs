@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's player loop: the start and the tests drive frames. Each frame
 // calls Start once on new MonoBehaviours, then Update, then resumes coroutines that yielded null,
 // a WaitForSeconds whose time has passed on the scaled clock, a finished WWW, a nested IEnumerator
-// or a finished Coroutine. Debug.Log writes to standard output.
+// or a finished Coroutine, and runs what other threads posted to the main thread. Debug.Log writes
+// to standard output.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -55,6 +56,13 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> starting = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        static readonly Queue<Action> posted = new Queue<Action>();
+
+        // Runs the action on the main thread in the next frame, as the engine's dispatchers do
+        public static void Post(Action action)
+        {
+            lock (posted) posted.Enqueue(action);
+        }
 
         internal static void Register(MonoBehaviour b)
         {
@@ -122,6 +130,13 @@ namespace UnityEngine
                 update = new List<MonoBehaviour>(behaviours);
             }
             foreach (MonoBehaviour b in start) Call(b, "Start");
+            Action[] actions;
+            lock (posted) { actions = posted.ToArray(); posted.Clear(); }
+            foreach (Action a in actions)
+            {
+                try { a(); }
+                catch (Exception e) { Debug.Log("Exception: " + e); }
+            }
             Time.time += Time.deltaTime * Time.timeScale;
             foreach (MonoBehaviour b in update)
                 if (b.enabled && b.gameObject.activeInHierarchy) Call(b, "Update");
@@ -138,6 +153,7 @@ namespace UnityEngine
         public static void Reset()
         {
             lock (coroutines) coroutines.Clear();
+            lock (posted) posted.Clear();
             lock (behaviours) { behaviours.Clear(); starting.Clear(); }
             foreach (GameObject go in GameObject.All()) Object.Destroy(go);
         }
@@ -167,6 +183,7 @@ namespace UnityEngine
                 Frame();
                 bool busy;
                 lock (coroutines) busy = starting.Count > 0 || coroutines.Exists(c => c.wait != null);
+                lock (posted) busy |= posted.Count > 0;
                 calm = busy || logged != Debug.Count ? 0 : calm + 1;
                 Thread.Sleep(1);
             }
