@@ -12,7 +12,7 @@ public class DBHelper : Singleton<DBHelper>
 {
     public void Init()
     {
-        FirebaseEditorExtensions.SetEditorDatabaseUrl(Firebase.FirebaseApp.DefaultInstance, "https://YOUR_PROJECT_ID.firebaseio.com/"); ;
+        FirebaseEditorExtensions.SetEditorDatabaseUrl(Firebase.FirebaseApp.DefaultInstance, "https://YOUR_PROJECT_ID.firebaseio.com/");
     }
     public string GetNewMapKey()
     {
@@ -30,8 +30,8 @@ public class DBHelper : Singleton<DBHelper>
     public void GoodMap(string mapid)
     {
         DatabaseReference reference = FirebaseDatabase.DefaultInstance.RootReference;
-        DatabaseReference childRef1 = reference.Child("map").Child(mapid);
-        childRef1.RunTransaction(data =>
+        DatabaseReference childRef = reference.Child("map").Child(mapid);
+        childRef.RunTransaction(data =>
         {
             long val = 0;
 
@@ -51,8 +51,8 @@ public class DBHelper : Singleton<DBHelper>
     public void BadMap(string mapid)
     {
         DatabaseReference reference = FirebaseDatabase.DefaultInstance.RootReference;
-        DatabaseReference childRef1 = reference.Child("map").Child(mapid).Child("bad");
-        childRef1.RunTransaction(data =>
+        DatabaseReference childRef = reference.Child("map").Child(mapid).Child("bad");
+        childRef.RunTransaction(data =>
         {
             long val = 0;
             if (data.Value == null)
@@ -73,8 +73,8 @@ public class DBHelper : Singleton<DBHelper>
     public void PlayCountup(string mapid)
     {
         DatabaseReference reference = FirebaseDatabase.DefaultInstance.RootReference;
-        DatabaseReference childRef1 = reference.Child("map").Child(mapid).Child("playcount");
-        childRef1.RunTransaction(data =>
+        DatabaseReference childRef = reference.Child("map").Child(mapid).Child("playcount");
+        childRef.RunTransaction(data =>
         {
             long val = 0;
             if (data.Value == null)
@@ -94,8 +94,8 @@ public class DBHelper : Singleton<DBHelper>
         DatabaseReference reference = FirebaseDatabase.DefaultInstance.RootReference;
         string[] arrayStar = new string[] { "zerostar", "onestar", "twostar", "threestar" };
         string sstar = arrayStar[star];
-        DatabaseReference childRef1 = reference.Child("map").Child(mapid).Child(sstar);
-        childRef1.RunTransaction(data =>
+        DatabaseReference childRef = reference.Child("map").Child(mapid).Child(sstar);
+        childRef.RunTransaction(data =>
         {
             long val = 0;
             if (data.Value == null)
@@ -121,8 +121,7 @@ public class DBHelper : Singleton<DBHelper>
     public void getUserData(string userId,CallbackUser callback)
     {
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("user/" + userId);
-        Query recentPostsQuery = childRef;
-        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
+        childRef.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -149,8 +148,7 @@ public class DBHelper : Singleton<DBHelper>
     public void getMapData(string mapid)
     {
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("map/" + mapid);
-        Query recentPostsQuery = childRef;
-        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
+        childRef.GetValueAsync().ContinueWithOnMainThread(task =>
         {
 
             if (task.IsFaulted)
@@ -192,8 +190,7 @@ public class DBHelper : Singleton<DBHelper>
         {
 
             DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("map/" + mapid);
-            Query recentPostsQuery = childRef;
-            recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
+            childRef.GetValueAsync().ContinueWithOnMainThread(task =>
             {
 
                 if (task.IsFaulted)
@@ -230,9 +227,9 @@ public class DBHelper : Singleton<DBHelper>
     public void SearchMap(string userid, CallbackMap callback)
     {
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("map/");
-        Query recentPostsQuery = childRef.OrderByChild("userid").EqualTo(userid);
+        Query query = childRef.OrderByChild("userid").EqualTo(userid);
 
-        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
+        query.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             Scene scene = SceneManager.GetActiveScene();
             if (scene.name == "LevelSelect" && Global.C_Type == Global.CustomMapLevelSelectType.MyMap)
@@ -246,13 +243,12 @@ public class DBHelper : Singleton<DBHelper>
             else if (task.IsCompleted)
             {
                 DataSnapshot snapshot = task.Result;
-                IEnumerable<DataSnapshot> aa = snapshot.Children;
+                IEnumerable<DataSnapshot> children = snapshot.Children;
 
                 List<MapData> maps = new List<MapData>();
 
-                foreach (DataSnapshot s in aa)
+                foreach (DataSnapshot s in children)
                 {
-                    string ss = s.GetRawJsonValue();
                     MapData map = JsonUtility.FromJson<MapData>(s.GetRawJsonValue());
                     maps.Add(map);
                 }
@@ -268,9 +264,9 @@ public class DBHelper : Singleton<DBHelper>
     public void TopPlayMap(CallbackMap callback)
     {
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("map/");
-        Query recentPostsQuery = childRef.OrderByChild("playcount").LimitToLast(40);
+        Query query = childRef.OrderByChild("playcount").LimitToLast(40);
 
-        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
+        query.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -284,11 +280,11 @@ public class DBHelper : Singleton<DBHelper>
                     LevelManager.levelManager.StartLoading();
                 }
                 DataSnapshot snapshot = task.Result;
-                IEnumerable<DataSnapshot> aa = snapshot.Children;
+                IEnumerable<DataSnapshot> children = snapshot.Children;
 
                 List<MapData> maps = new List<MapData>();
 
-                foreach (DataSnapshot s in aa)
+                foreach (DataSnapshot s in children)
                 {
                     MapData map = JsonUtility.FromJson<MapData>(s.GetRawJsonValue());
                     maps.Add(map);
@@ -306,9 +302,9 @@ public class DBHelper : Singleton<DBHelper>
     {
         int random = UnityEngine.Random.Range(10, 30);
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("map/");
-        Query recentPostsQuery = childRef.OrderByChild("playcount").StartAt(random).LimitToFirst(200);
+        Query query = childRef.OrderByChild("playcount").StartAt(random).LimitToFirst(200);
 
-        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
+        query.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -322,11 +318,11 @@ public class DBHelper : Singleton<DBHelper>
                     LevelManager.levelManager.StartLoading();
                 }
                 DataSnapshot snapshot = task.Result;
-                IEnumerable<DataSnapshot> aa = snapshot.Children;
+                IEnumerable<DataSnapshot> children = snapshot.Children;
 
                 List<MapData> maps = new List<MapData>();
                 int i = 0;
-                foreach (DataSnapshot s in aa)
+                foreach (DataSnapshot s in children)
                 {
                     MapData map = JsonUtility.FromJson<MapData>(s.GetRawJsonValue());
                     if (map.good > map.bad) {
@@ -346,9 +342,9 @@ public class DBHelper : Singleton<DBHelper>
     public void LatestMap(CallbackMap callback)
     {
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("map/");
-        Query recentPostsQuery = childRef.OrderByKey().LimitToLast(40);
+        Query query = childRef.OrderByKey().LimitToLast(40);
 
-        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
+        query.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -362,11 +358,11 @@ public class DBHelper : Singleton<DBHelper>
                     LevelManager.levelManager.StartLoading();
                 }
                 DataSnapshot snapshot = task.Result;
-                IEnumerable<DataSnapshot> aa = snapshot.Children;
+                IEnumerable<DataSnapshot> children = snapshot.Children;
 
                 List<MapData> maps = new List<MapData>();
 
-                foreach (DataSnapshot s in aa)
+                foreach (DataSnapshot s in children)
                 {
                     MapData map = JsonUtility.FromJson<MapData>(s.GetRawJsonValue());
                     maps.Add(map);
@@ -382,9 +378,9 @@ public class DBHelper : Singleton<DBHelper>
     public void SearchMap(GameDifficulty mode, CallbackMap callback)
     {
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("map/");
-        Query recentPostsQuery = childRef.OrderByKey().LimitToLast(40);
+        Query query = childRef.OrderByKey().LimitToLast(40);
 
-        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
+        query.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -398,11 +394,11 @@ public class DBHelper : Singleton<DBHelper>
                     LevelManager.levelManager.StartLoading();
                 }
                 DataSnapshot snapshot = task.Result;
-                IEnumerable<DataSnapshot> aa = snapshot.Children;
+                IEnumerable<DataSnapshot> children = snapshot.Children;
 
                 List<MapData> maps = new List<MapData>();
                 int i = 0;
-                foreach (DataSnapshot s in aa)
+                foreach (DataSnapshot s in children)
                 {
                     MapData map = JsonUtility.FromJson<MapData>(s.GetRawJsonValue());
                     if (map.getGameDifficulty().Equals(mode))
@@ -428,9 +424,9 @@ public class DBHelper : Singleton<DBHelper>
     public void TopPlayMapDaily(CallbackMap callback, CallbackTime callbackTime)
     {
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("dailymax/");
-        Query recentPostsQuery = childRef.OrderByKey().LimitToLast(1);
+        Query query = childRef.OrderByKey().LimitToLast(1);
 
-        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
+        query.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -439,15 +435,15 @@ public class DBHelper : Singleton<DBHelper>
             else if (task.IsCompleted)
             {
                 DataSnapshot snapshot = task.Result;
-                IEnumerable<DataSnapshot> aa = snapshot.Children;
+                IEnumerable<DataSnapshot> children = snapshot.Children;
                 List<string> maps = new List<string>();
 
-                foreach (DataSnapshot s in aa)
+                foreach (DataSnapshot s in children)
                 {
-                    callbackTime(s.Key.ToString());
-                    IEnumerable<DataSnapshot> bb = s.Children;
+                    callbackTime(s.Key);
+                    IEnumerable<DataSnapshot> mapNodes = s.Children;
 
-                    foreach (DataSnapshot ss in bb)
+                    foreach (DataSnapshot ss in mapNodes)
                     {
                         string mapid = (string)ss.Value;
                         maps.Add(mapid);
@@ -466,9 +462,9 @@ public class DBHelper : Singleton<DBHelper>
     public void getDailyMap(CallbackMap callback, CallbackTime callbackTime)
     {
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("dailymap/");
-        Query recentPostsQuery = childRef.OrderByKey().LimitToLast(1);
+        Query query = childRef.OrderByKey().LimitToLast(1);
 
-        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
+        query.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -478,15 +474,15 @@ public class DBHelper : Singleton<DBHelper>
             else if (task.IsCompleted)
             {
                 DataSnapshot snapshot = task.Result;
-                IEnumerable<DataSnapshot> aa = snapshot.Children;
+                IEnumerable<DataSnapshot> children = snapshot.Children;
                 List<string> maps = new List<string>();
 
-                foreach (DataSnapshot s in aa)
+                foreach (DataSnapshot s in children)
                 {
-                    callbackTime(s.Key.ToString());
-                    IEnumerable<DataSnapshot> bb = s.Children;
+                    callbackTime(s.Key);
+                    IEnumerable<DataSnapshot> mapNodes = s.Children;
 
-                    foreach (DataSnapshot ss in bb)
+                    foreach (DataSnapshot ss in mapNodes)
                     {
                         string mapid = (string)ss.Value;
                         if (maps.Count < 15)
@@ -513,9 +509,8 @@ public class DBHelper : Singleton<DBHelper>
     public void setReward()
     {
         DatabaseReference childRef = FirebaseDatabase.DefaultInstance.GetReference("reward");
-        Query recentPostsQuery = childRef;
 
-        recentPostsQuery.GetValueAsync().ContinueWithOnMainThread(task =>
+        childRef.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {

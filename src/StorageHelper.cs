@@ -45,7 +45,7 @@ public class StorageHelper
 #if UNITY_EDITOR || UNITY_ANDROID
         FirebaseStorage storage = FirebaseStorage.DefaultInstance;
         StorageReference storageRef = storage.GetReferenceFromUrl("gs://YOUR_PROJECT_ID.appspot.com/map");
-        StorageReference storageRef3 = storageRef.Child(mapid);
+        StorageReference mapRef = storageRef.Child(mapid);
         string localFolder = (SystemInfo.deviceType.Equals(DeviceType.Desktop) ? Application.dataPath : Application.persistentDataPath) + "/Levels/CustomMap/";
         System.IO.Directory.CreateDirectory(localFolder);
         string localPath = localFolder + mapid + ".xml";
@@ -55,7 +55,7 @@ public class StorageHelper
             callback(mapid, false);
             return;
         }
-        storageRef3.GetFileAsync(localPath).ContinueWithOnMainThread(task => {
+        mapRef.GetFileAsync(localPath).ContinueWithOnMainThread(task => {
             if (!task.IsFaulted && !task.IsCanceled)
             {
                 Debug.Log("File downloaded.");
@@ -73,7 +73,7 @@ public class StorageHelper
     {
         FirebaseStorage storage = FirebaseStorage.DefaultInstance;
         StorageReference storageRef = storage.GetReferenceFromUrl("gs://YOUR_PROJECT_ID.appspot.com/map");
-        StorageReference storageRef3 = storageRef.Child(mapid);
+        StorageReference mapRef = storageRef.Child(mapid);
 #if UNITY_EDITOR || UNITY_ANDROID
         string localPath = "";
         string localFolder = "";
@@ -95,7 +95,7 @@ public class StorageHelper
             return;
         }
         
-        storageRef3.GetFileAsync(localPath).ContinueWithOnMainThread(task => {
+        mapRef.GetFileAsync(localPath).ContinueWithOnMainThread(task => {
             if (!task.IsFaulted && !task.IsCanceled)
             {
                 Debug.Log("File downloaded.");
@@ -129,10 +129,10 @@ public class StorageHelper
 #if UNITY_EDITOR || UNITY_ANDROID
         FirebaseStorage storage = FirebaseStorage.DefaultInstance;
 
-        StorageReference storageRef2 = storage.GetReferenceFromUrl("gs://YOUR_PROJECT_ID.appspot.com/map");
-        StorageReference storageRef3 = storageRef2.Child(mapid);
+        StorageReference storageRef = storage.GetReferenceFromUrl("gs://YOUR_PROJECT_ID.appspot.com/map");
+        StorageReference mapRef = storageRef.Child(mapid);
 
-        storageRef3.PutFileAsync(mapPath).ContinueWithOnMainThread(task => {
+        mapRef.PutFileAsync(mapPath).ContinueWithOnMainThread(task => {
             if (task.IsFaulted || task.IsCanceled)
             {
                 Debug.Log(task.IsCanceled ? "Upload canceled." : task.Exception.ToString());
