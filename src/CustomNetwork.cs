@@ -626,7 +626,7 @@ public class CustomNetwork : MonoBehaviour
             SET_USER_DATA();
             return;
         }
-        else if(jData != null && jData["version"].AsInt > (Int64)Data.pData.GetDataVersion())
+        else if(jData != null && jData["version"].AsInt > Data.pData.GetDataVersion())
         {
             JSONNode user_data = jData["user_data"];
             if (user_data != null && user_data != string.Empty)
@@ -794,8 +794,7 @@ public class CustomNetwork : MonoBehaviour
             xBuff = ms.ToArray();
         }
 
-        String Output = Convert.ToBase64String(xBuff);
-        return Output;
+        return Convert.ToBase64String(xBuff);
     }
     string Decrypt256(string Input, string key)
     {
@@ -820,8 +819,7 @@ public class CustomNetwork : MonoBehaviour
             xBuff = ms.ToArray();
         }
 
-        String Output = Encoding.UTF8.GetString(xBuff);
-        return Output;
+        return Encoding.UTF8.GetString(xBuff);
     }
     #endregion
 }

@@ -17,8 +17,7 @@ public class DBHelper : Singleton<DBHelper>
     public string GetNewMapKey()
     {
         DatabaseReference reference = FirebaseDatabase.DefaultInstance.RootReference;
-        string mapkey = reference.Child("map").Push().Key;
-        return mapkey;
+        return reference.Child("map").Push().Key;
     }
     public string UpdateNewMap(MapData map, string mapkey)
     {

@@ -78,7 +78,7 @@ public class MapData
         }
         else if (playcount != 0)
         {
-            rate = (float)threestar / (float)playcount;
+            rate = (float)threestar / playcount;
         }
         return rate;
     }
