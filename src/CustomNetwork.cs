@@ -758,7 +758,7 @@ public class CustomNetwork : MonoBehaviour
     }
     bool CheckErrorCode(JSONNode data)
     {
-        if (null == data || data["result"] != null &&  data["result"].AsInt != 0)
+        if (null == data || data["result"] != null &&  data["result"].AsInt != (int)ERROR_RESULT.SUCCESS)
         {
             if(debug) Debug.Log("Error Code : " + (null == data ? "no answer" : (string)data["result"]));
             return true;

@@ -93,8 +93,8 @@ public partial class PopupManager : MonoBehaviour {
             Image_2.hoverSprite = "Btn_Setting_Off";
             Image_2.pressedSprite = "Btn_Setting_Off";
             Image_2.disabledSprite = "Btn_Setting_Off";
-            info.SettingStrings_2[3].color = new Color(1, 1, 1, 0.5f);
-            info.SettingStrings_2[7].color = new Color(1, 1, 1, 1f);
+            info.SettingStrings_2[3].color = new Color(1, 1, 1, Global.Alpha_Half);
+            info.SettingStrings_2[7].color = new Color(1, 1, 1, Global.Alpha_Full);
             Data.ChangeNotify();
         }
         else {
@@ -103,8 +103,8 @@ public partial class PopupManager : MonoBehaviour {
             Image_2.hoverSprite = "Btn_Setting_On";
             Image_2.pressedSprite = "Btn_Setting_On";
             Image_2.disabledSprite = "Btn_Setting_On";
-            info.SettingStrings_2[3].color = new Color(1, 1, 1, 1f);
-            info.SettingStrings_2[7].color = new Color(1, 1, 1, 0.5f);
+            info.SettingStrings_2[3].color = new Color(1, 1, 1, Global.Alpha_Full);
+            info.SettingStrings_2[7].color = new Color(1, 1, 1, Global.Alpha_Half);
             Data.ChangeNotify();
         }
     }
@@ -202,7 +202,7 @@ public partial class PopupManager : MonoBehaviour {
             Global.bViewStoryPopup = true;
         }
 
-        yield return new WaitForSeconds(0.5f);
+        yield return new WaitForSeconds(Global.Popup_WaitTime);
         switch(num) {
         case 0:
             Global.bViewPrologue = true;
@@ -292,7 +292,7 @@ public partial class PopupManager : MonoBehaviour {
 
 
                 info.GemEA.text = Data.pData.GetCash().ToString();
-                info.HintEA.text = Data.pData.GetItemCount(0).ToString();
+                info.HintEA.text = Data.pData.GetItemCount(Global.ITEM_HINT).ToString();
                 info.StaminaEA.text = Data.pData.GetStamina().ToString();
 
                 for (int i = 0; i < info.ShopStrings.Length; i++) {
@@ -581,7 +581,7 @@ public partial class PopupManager : MonoBehaviour {
                     Global.FirebaseLog("Buy", "SaleSolution_" + goodsNum.ToString(), null);
                 }
                 else {
-                    BuyQuestionPopup(1, goodsNum, Data.solutionShop[goodsNum].salePrice, info);
+                    BuyQuestionPopup((int)SHOP_TYPE_KIND.SOLUTION, goodsNum, Data.solutionShop[goodsNum].salePrice, info);
                     Global.bQuestion = true;
                 }
             }
@@ -606,7 +606,7 @@ public partial class PopupManager : MonoBehaviour {
                 Global.FirebaseLog("Buy", "Solution_" + goodsNum.ToString(), null);
             }
             else {
-                BuyQuestionPopup(1, goodsNum, Data.solutionShop[goodsNum].normalPrice, info);
+                BuyQuestionPopup((int)SHOP_TYPE_KIND.SOLUTION, goodsNum, Data.solutionShop[goodsNum].normalPrice, info);
                 Global.bQuestion = true;
 
             }

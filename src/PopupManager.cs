@@ -302,8 +302,8 @@ public partial class PopupManager : MonoBehaviour {
             info.BGMButton.disabledSprite = "Btn_Setting_On";
             // The active choice is shown at full alpha and the other one at half alpha. Indices 0
             // to 3 pair with 4 to 7 for BGM, SFX, recording and push.
-            info.SettingStrings_2[0].color = new Color(1f, 1f, 1f, 1f);
-            info.SettingStrings_2[4].color = new Color(1f, 1f, 1f, 0.5f);
+            info.SettingStrings_2[0].color = new Color(1f, 1f, 1f, Global.Alpha_Full);
+            info.SettingStrings_2[4].color = new Color(1f, 1f, 1f, Global.Alpha_Half);
         }
         else
         {
@@ -312,8 +312,8 @@ public partial class PopupManager : MonoBehaviour {
             info.BGMButton.hoverSprite = "Btn_Setting_Off";
             info.BGMButton.pressedSprite = "Btn_Setting_Off";
             info.BGMButton.disabledSprite = "Btn_Setting_Off";
-            info.SettingStrings_2[0].color = new Color(1f, 1f, 1f, 0.5f);
-            info.SettingStrings_2[4].color = new Color(1f, 1f, 1f, 1f);
+            info.SettingStrings_2[0].color = new Color(1f, 1f, 1f, Global.Alpha_Half);
+            info.SettingStrings_2[4].color = new Color(1f, 1f, 1f, Global.Alpha_Full);
         }
 
         // SFX Play Setting Check
@@ -324,8 +324,8 @@ public partial class PopupManager : MonoBehaviour {
             info.SFXButton.hoverSprite = "Btn_Setting_On";
             info.SFXButton.pressedSprite = "Btn_Setting_On";
             info.SFXButton.disabledSprite = "Btn_Setting_On";
-            info.SettingStrings_2[1].color = new Color(1f, 1f, 1f, 1f);
-            info.SettingStrings_2[5].color = new Color(1f, 1f, 1f, 0.5f);
+            info.SettingStrings_2[1].color = new Color(1f, 1f, 1f, Global.Alpha_Full);
+            info.SettingStrings_2[5].color = new Color(1f, 1f, 1f, Global.Alpha_Half);
         }
         else
         {
@@ -334,8 +334,8 @@ public partial class PopupManager : MonoBehaviour {
             info.SFXButton.hoverSprite = "Btn_Setting_Off";
             info.SFXButton.pressedSprite = "Btn_Setting_Off";
             info.SFXButton.disabledSprite = "Btn_Setting_Off";
-            info.SettingStrings_2[1].color = new Color(1f, 1f, 1f, 0.5f);
-            info.SettingStrings_2[5].color = new Color(1f, 1f, 1f, 1f);
+            info.SettingStrings_2[1].color = new Color(1f, 1f, 1f, Global.Alpha_Half);
+            info.SettingStrings_2[5].color = new Color(1f, 1f, 1f, Global.Alpha_Full);
         }
 
         // Recording Setting Check
@@ -346,8 +346,8 @@ public partial class PopupManager : MonoBehaviour {
             info.RecordingButton.hoverSprite = "Btn_Setting_On";
             info.RecordingButton.pressedSprite = "Btn_Setting_On";
             info.RecordingButton.disabledSprite = "Btn_Setting_On";
-            info.SettingStrings_2[2].color = new Color(1f, 1f, 1f, 1f);
-            info.SettingStrings_2[6].color = new Color(1f, 1f, 1f, 0.5f);
+            info.SettingStrings_2[2].color = new Color(1f, 1f, 1f, Global.Alpha_Full);
+            info.SettingStrings_2[6].color = new Color(1f, 1f, 1f, Global.Alpha_Half);
         }
         else
         {
@@ -356,8 +356,8 @@ public partial class PopupManager : MonoBehaviour {
             info.RecordingButton.hoverSprite = "Btn_Setting_Off";
             info.RecordingButton.pressedSprite = "Btn_Setting_Off";
             info.RecordingButton.disabledSprite = "Btn_Setting_Off";
-            info.SettingStrings_2[2].color = new Color(1f, 1f, 1f, 0.5f);
-            info.SettingStrings_2[6].color = new Color(1f, 1f, 1f, 1f);
+            info.SettingStrings_2[2].color = new Color(1f, 1f, 1f, Global.Alpha_Half);
+            info.SettingStrings_2[6].color = new Color(1f, 1f, 1f, Global.Alpha_Full);
         }
 
         // Push Notification Setting Check
@@ -368,8 +368,8 @@ public partial class PopupManager : MonoBehaviour {
             info.Setting_btn_Push.hoverSprite = "Btn_Setting_On";
             info.Setting_btn_Push.pressedSprite = "Btn_Setting_On";
             info.Setting_btn_Push.disabledSprite = "Btn_Setting_On";
-            info.SettingStrings_2[3].color = new Color(1f, 1f, 1f, 1f);
-            info.SettingStrings_2[7].color = new Color(1f, 1f, 1f, 0.5f);
+            info.SettingStrings_2[3].color = new Color(1f, 1f, 1f, Global.Alpha_Full);
+            info.SettingStrings_2[7].color = new Color(1f, 1f, 1f, Global.Alpha_Half);
         }
         else
         {
@@ -378,8 +378,8 @@ public partial class PopupManager : MonoBehaviour {
             info.Setting_btn_Push.hoverSprite = "Btn_Setting_Off";
             info.Setting_btn_Push.pressedSprite = "Btn_Setting_Off";
             info.Setting_btn_Push.disabledSprite = "Btn_Setting_Off";
-            info.SettingStrings_2[3].color = new Color(1f, 1f, 1f, 0.5f);
-            info.SettingStrings_2[7].color = new Color(1f, 1f, 1f, 1f);
+            info.SettingStrings_2[3].color = new Color(1f, 1f, 1f, Global.Alpha_Half);
+            info.SettingStrings_2[7].color = new Color(1f, 1f, 1f, Global.Alpha_Full);
         }
 
         // All three buttons start off and dimmed, so the switch below only has to light the active
@@ -399,9 +399,9 @@ public partial class PopupManager : MonoBehaviour {
         info.Setting_btn_Quality_Low.hoverSprite = "Btn_option_medium_round_off";
         info.Setting_btn_Quality_Low.pressedSprite = "Btn_option_medium_round_off";
         info.Setting_btn_Quality_Low.disabledSprite = "Btn_option_medium_round_off";
-        info.SettingStrings_2[13].color = new Color(1f, 1f, 1f, 0.5f);
-        info.SettingStrings_2[14].color = new Color(1f, 1f, 1f, 0.5f);
-        info.SettingStrings_2[15].color = new Color(1f, 1f, 1f, 0.5f);
+        info.SettingStrings_2[13].color = new Color(1f, 1f, 1f, Global.Alpha_Half);
+        info.SettingStrings_2[14].color = new Color(1f, 1f, 1f, Global.Alpha_Half);
+        info.SettingStrings_2[15].color = new Color(1f, 1f, 1f, Global.Alpha_Half);
 
         // Setting Game Resolution
         switch (Global.bResolutionMode)
@@ -412,7 +412,7 @@ public partial class PopupManager : MonoBehaviour {
                 info.Setting_btn_Quality_Medium.hoverSprite = "Btn_option_medium_rect_on";
                 info.Setting_btn_Quality_Medium.pressedSprite = "Btn_option_medium_rect_on";
                 info.Setting_btn_Quality_Medium.disabledSprite = "Btn_option_medium_rect_on";
-                info.SettingStrings_2[14].color = new Color(1f, 1f, 1f, 1f);
+                info.SettingStrings_2[14].color = new Color(1f, 1f, 1f, Global.Alpha_Full);
                 break;
             case 1:
                 info.Setting_btn_Quality_High.GetComponent<UISprite>().spriteName = "Btn_option_medium_round_on";
@@ -420,7 +420,7 @@ public partial class PopupManager : MonoBehaviour {
                 info.Setting_btn_Quality_High.hoverSprite = "Btn_option_medium_round_on";
                 info.Setting_btn_Quality_High.pressedSprite = "Btn_option_medium_round_on";
                 info.Setting_btn_Quality_High.disabledSprite = "Btn_option_medium_round_on";
-                info.SettingStrings_2[15].color = new Color(1f, 1f, 1f, 1f);
+                info.SettingStrings_2[15].color = new Color(1f, 1f, 1f, Global.Alpha_Full);
                 break;
             case 2:
                 info.Setting_btn_Quality_Low.GetComponent<UISprite>().spriteName = "Btn_option_medium_round_on";
@@ -428,7 +428,7 @@ public partial class PopupManager : MonoBehaviour {
                 info.Setting_btn_Quality_Low.hoverSprite = "Btn_option_medium_round_on";
                 info.Setting_btn_Quality_Low.pressedSprite = "Btn_option_medium_round_on";
                 info.Setting_btn_Quality_Low.disabledSprite = "Btn_option_medium_round_on";
-                info.SettingStrings_2[13].color = new Color(1f, 1f, 1f, 1f);
+                info.SettingStrings_2[13].color = new Color(1f, 1f, 1f, Global.Alpha_Full);
                 break;
         }
 
@@ -466,9 +466,9 @@ public partial class PopupManager : MonoBehaviour {
         info.Setting_btn_Quality_Low.hoverSprite = "Btn_option_medium_round_off";
         info.Setting_btn_Quality_Low.pressedSprite = "Btn_option_medium_round_off";
         info.Setting_btn_Quality_Low.disabledSprite = "Btn_option_medium_round_off";
-        info.SettingStrings_2[13].color = new Color(1f, 1f, 1f, 0.5f);
-        info.SettingStrings_2[14].color = new Color(1f, 1f, 1f, 0.5f);
-        info.SettingStrings_2[15].color = new Color(1f, 1f, 1f, 0.5f);
+        info.SettingStrings_2[13].color = new Color(1f, 1f, 1f, Global.Alpha_Half);
+        info.SettingStrings_2[14].color = new Color(1f, 1f, 1f, Global.Alpha_Half);
+        info.SettingStrings_2[15].color = new Color(1f, 1f, 1f, Global.Alpha_Half);
 
         switch (pressed.name)
         {
@@ -478,7 +478,7 @@ public partial class PopupManager : MonoBehaviour {
                 info.Setting_btn_Quality_Low.hoverSprite = "Btn_option_medium_round_on";
                 info.Setting_btn_Quality_Low.pressedSprite = "Btn_option_medium_round_on";
                 info.Setting_btn_Quality_Low.disabledSprite = "Btn_option_medium_round_on";
-                info.SettingStrings_2[13].color = new Color(1f, 1f, 1f, 1f);
+                info.SettingStrings_2[13].color = new Color(1f, 1f, 1f, Global.Alpha_Full);
                 // Low is mode 2, Medium is mode 0 and High is mode 1. The modes do not run in
                 // visual order. Options and the quality level mapping below depend on this
                 // numbering.
@@ -491,7 +491,7 @@ public partial class PopupManager : MonoBehaviour {
                 info.Setting_btn_Quality_Medium.hoverSprite = "Btn_option_medium_rect_on";
                 info.Setting_btn_Quality_Medium.pressedSprite = "Btn_option_medium_rect_on";
                 info.Setting_btn_Quality_Medium.disabledSprite = "Btn_option_medium_rect_on";
-                info.SettingStrings_2[14].color = new Color(1f, 1f, 1f, 1f);
+                info.SettingStrings_2[14].color = new Color(1f, 1f, 1f, Global.Alpha_Full);
                 Global.bResolutionMode = 0;
                 break;
 
@@ -501,7 +501,7 @@ public partial class PopupManager : MonoBehaviour {
                 info.Setting_btn_Quality_High.hoverSprite = "Btn_option_medium_round_on";
                 info.Setting_btn_Quality_High.pressedSprite = "Btn_option_medium_round_on";
                 info.Setting_btn_Quality_High.disabledSprite = "Btn_option_medium_round_on";
-                info.SettingStrings_2[15].color = new Color(1f, 1f, 1f, 1f);
+                info.SettingStrings_2[15].color = new Color(1f, 1f, 1f, Global.Alpha_Full);
                 Global.bResolutionMode = 1;
                 break;
         }
