@@ -13,23 +13,23 @@ using System.Collections.Generic;
 
 public partial class PopupManager : MonoBehaviour {
 
-    public void BGMOnOff(UISprite Image_1, UIButton Image_2, PopupInformation info) {
+    public void BGMOnOff(UISprite sprite, UIButton button, PopupInformation info) {
         if (Global.isBGM) {
-            Image_1.spriteName = Global.OFF_Img;
-            Image_2.normalSprite = Global.OFF_Img;
-            Image_2.hoverSprite = Global.OFF_Img;
-            Image_2.pressedSprite = Global.OFF_Img;
-            Image_2.disabledSprite = Global.OFF_Img;
+            sprite.spriteName = Global.OFF_Img;
+            button.normalSprite = Global.OFF_Img;
+            button.hoverSprite = Global.OFF_Img;
+            button.pressedSprite = Global.OFF_Img;
+            button.disabledSprite = Global.OFF_Img;
             info.SettingStrings_2[0].color = new Color(1, 1, 1, Global.Alpha_Half);
             info.SettingStrings_2[4].color = new Color(1, 1, 1, Global.Alpha_Full);
             Global.isBGM = false;
         }
         else {
-            Image_1.spriteName = Global.ON_Img;
-            Image_2.normalSprite = Global.ON_Img;
-            Image_2.hoverSprite = Global.ON_Img;
-            Image_2.pressedSprite = Global.ON_Img;
-            Image_2.disabledSprite = Global.ON_Img;
+            sprite.spriteName = Global.ON_Img;
+            button.normalSprite = Global.ON_Img;
+            button.hoverSprite = Global.ON_Img;
+            button.pressedSprite = Global.ON_Img;
+            button.disabledSprite = Global.ON_Img;
             info.SettingStrings_2[0].color = new Color(1, 1, 1, Global.Alpha_Full);
             info.SettingStrings_2[4].color = new Color(1, 1, 1, Global.Alpha_Half);
             Global.isBGM = true;
@@ -38,23 +38,23 @@ public partial class PopupManager : MonoBehaviour {
         PlayerPrefs.SetString(Global.PREFS_BGM, Global.isBGM.ToString());
     }
 
-    public void SFXOnOff(UISprite Image_1, UIButton Image_2, PopupInformation info) {
+    public void SFXOnOff(UISprite sprite, UIButton button, PopupInformation info) {
         if (Global.isSFX) {
-            Image_1.spriteName = Global.OFF_Img;
-            Image_2.normalSprite = Global.OFF_Img;
-            Image_2.hoverSprite = Global.OFF_Img;
-            Image_2.pressedSprite = Global.OFF_Img;
-            Image_2.disabledSprite = Global.OFF_Img;
+            sprite.spriteName = Global.OFF_Img;
+            button.normalSprite = Global.OFF_Img;
+            button.hoverSprite = Global.OFF_Img;
+            button.pressedSprite = Global.OFF_Img;
+            button.disabledSprite = Global.OFF_Img;
             info.SettingStrings_2[1].color = new Color(1, 1, 1, Global.Alpha_Half);
             info.SettingStrings_2[5].color = new Color(1, 1, 1, Global.Alpha_Full);
             Global.isSFX = false;
         }
         else {
-            Image_1.spriteName = Global.ON_Img;
-            Image_2.normalSprite = Global.ON_Img;
-            Image_2.hoverSprite = Global.ON_Img;
-            Image_2.pressedSprite = Global.ON_Img;
-            Image_2.disabledSprite = Global.ON_Img;
+            sprite.spriteName = Global.ON_Img;
+            button.normalSprite = Global.ON_Img;
+            button.hoverSprite = Global.ON_Img;
+            button.pressedSprite = Global.ON_Img;
+            button.disabledSprite = Global.ON_Img;
             info.SettingStrings_2[1].color = new Color(1, 1, 1, Global.Alpha_Full);
             info.SettingStrings_2[5].color = new Color(1, 1, 1, Global.Alpha_Half);
             Global.isSFX = true;
@@ -62,23 +62,23 @@ public partial class PopupManager : MonoBehaviour {
         PlayerPrefs.SetString(Global.PREFS_SFX, Global.isSFX.ToString());
     }
 
-    public void VideoRecordingOnOff(UISprite Image_1, UIButton Image_2, PopupInformation info) {
+    public void VideoRecordingOnOff(UISprite sprite, UIButton button, PopupInformation info) {
         if (Global.isRecording) {
-            Image_1.spriteName = Global.OFF_Img;
-            Image_2.normalSprite = Global.OFF_Img;
-            Image_2.hoverSprite = Global.OFF_Img;
-            Image_2.pressedSprite = Global.OFF_Img;
-            Image_2.disabledSprite = Global.OFF_Img;
+            sprite.spriteName = Global.OFF_Img;
+            button.normalSprite = Global.OFF_Img;
+            button.hoverSprite = Global.OFF_Img;
+            button.pressedSprite = Global.OFF_Img;
+            button.disabledSprite = Global.OFF_Img;
             info.SettingStrings_2[2].color = new Color(1, 1, 1, Global.Alpha_Half);
             info.SettingStrings_2[6].color = new Color(1, 1, 1, Global.Alpha_Full);
             Global.isRecording = false;
         }
         else {
-            Image_1.spriteName = Global.ON_Img;
-            Image_2.normalSprite = Global.ON_Img;
-            Image_2.hoverSprite = Global.ON_Img;
-            Image_2.pressedSprite = Global.ON_Img;
-            Image_2.disabledSprite = Global.ON_Img;
+            sprite.spriteName = Global.ON_Img;
+            button.normalSprite = Global.ON_Img;
+            button.hoverSprite = Global.ON_Img;
+            button.pressedSprite = Global.ON_Img;
+            button.disabledSprite = Global.ON_Img;
             info.SettingStrings_2[2].color = new Color(1, 1, 1, Global.Alpha_Full);
             info.SettingStrings_2[6].color = new Color(1, 1, 1, Global.Alpha_Half);
             Global.isRecording = true;
@@ -86,23 +86,23 @@ public partial class PopupManager : MonoBehaviour {
         PlayerPrefs.SetString(Global.PREFS_RECORDING, Global.isRecording.ToString());
     }
 
-    public void Push(UISprite Image_1, UIButton Image_2, PopupInformation info) {
+    public void Push(UISprite sprite, UIButton button, PopupInformation info) {
         if (Data.bNotify) {
-            Image_1.spriteName = "Btn_Setting_Off";
-            Image_2.normalSprite = "Btn_Setting_Off";
-            Image_2.hoverSprite = "Btn_Setting_Off";
-            Image_2.pressedSprite = "Btn_Setting_Off";
-            Image_2.disabledSprite = "Btn_Setting_Off";
+            sprite.spriteName = "Btn_Setting_Off";
+            button.normalSprite = "Btn_Setting_Off";
+            button.hoverSprite = "Btn_Setting_Off";
+            button.pressedSprite = "Btn_Setting_Off";
+            button.disabledSprite = "Btn_Setting_Off";
             info.SettingStrings_2[3].color = new Color(1, 1, 1, Global.Alpha_Half);
             info.SettingStrings_2[7].color = new Color(1, 1, 1, Global.Alpha_Full);
             Data.ChangeNotify();
         }
         else {
-            Image_1.spriteName = "Btn_Setting_On";
-            Image_2.normalSprite = "Btn_Setting_On";
-            Image_2.hoverSprite = "Btn_Setting_On";
-            Image_2.pressedSprite = "Btn_Setting_On";
-            Image_2.disabledSprite = "Btn_Setting_On";
+            sprite.spriteName = "Btn_Setting_On";
+            button.normalSprite = "Btn_Setting_On";
+            button.hoverSprite = "Btn_Setting_On";
+            button.pressedSprite = "Btn_Setting_On";
+            button.disabledSprite = "Btn_Setting_On";
             info.SettingStrings_2[3].color = new Color(1, 1, 1, Global.Alpha_Full);
             info.SettingStrings_2[7].color = new Color(1, 1, 1, Global.Alpha_Half);
             Data.ChangeNotify();
